@@ -353,13 +353,13 @@ namespace KNmCaautBD
                 // llegó aquí por que no disponía el servidor
                 p_data_out = (object)0;
                 p_txtError = cex.Message;
-                return 0;
+                return 1;
             }
             catch (System.TimeoutException toex)
             {
                 p_data_out = (object)0;
                 p_txtError = toex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {

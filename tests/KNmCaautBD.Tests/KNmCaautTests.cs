@@ -212,7 +212,7 @@ namespace KNmCaautBD.Tests
             Login("ana");
             RestartHost(false);
             string error;
-            Assert.Equal(0, appServer.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
+            Assert.Equal(1, appServer.ProgramLogin(new object[] { "ana" }, out dataOut, out error));
             Assert.NotEmpty(error);
         }
     }
