@@ -39,7 +39,7 @@ namespace KNmCaautBD
             try
             {
                 // A null result is turned into DBNull so the COM caller gets a database null
-                // rather than an empty variant; the retry branches must keep the same mapping.
+                // rather than an empty variant; the retry branch must keep the same mapping.
                 object l_result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if (l_result == null)
                     return System.DBNull.Value;
@@ -62,14 +62,12 @@ namespace KNmCaautBD
                 else
                     return l_result;
             }
-            catch (System.TimeoutException)
+            catch (System.TimeoutException toex)
             {
+                // The delta may have been applied on the server, so it is not sent again: the
+                // session is set up again for the next call and the caller gets the timeout.
                 InicializaServer();
-                object l_result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (l_result == null)
-                    return System.DBNull.Value;
-                else
-                    return l_result;
+                throw new COMException(toex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -580,15 +578,12 @@ namespace KNmCaautBD
                  pDataOUT = l_pDataOUT;
                  return l_int;
              }
-             catch (System.TimeoutException)
+             catch (System.TimeoutException toex)
              {
-                
+                // The statement may have run on the server, so it is not sent again: the session
+                // is set up again for the next call and the caller gets the timeout.
                 InicializaServer();
-                 object[] l_dataIN = (object[])pDataIN;
-                 object[] l_pDataOUT;
-                 int l_int = com.EjecutarSQL(l_dataIN, out l_pDataOUT, out pStError);
-                 pDataOUT = l_pDataOUT;
-                 return l_int;
+                 throw new COMException(toex.GetType().FullName + "  " + Message);
             }
              catch (Exception ex)
              {

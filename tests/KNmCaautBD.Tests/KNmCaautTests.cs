@@ -176,16 +176,24 @@ namespace KNmCaautBD.Tests
         // Under Mono the first call after the host is lost fails with TimeoutException and later
         // ones with IOException, so each case below is the first call on a live channel.
         [Fact]
-        public void LostConnection_EjecutarSQLAndGetRecords_LogInAgainAndRetry()
+        public void LostConnection_TimedOutWritesAreNotResent_GetRecordsRetries()
         {
             Login("ana");
             object dataOut;
             string error;
             Assert.Equal(0, appServer.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
 
+            // A timed-out statement or delta may have been applied: it fails, and the next call
+            // finds the session logged in again.
             RestartHost(true);
+            Assert.Throws<COMException>(() => appServer.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
             Assert.Equal(0, appServer.EjecutarSQL(new object[] { "SELECT 1" }, out dataOut, out error));
             Assert.Equal(new object[] { "SELECT 1" }, (object[])dataOut);
+
+            RestartHost(true);
+            int errors;
+            object ownerData = null;
+            Assert.Throws<COMException>(() => appServer.AS_ApplyUpdates("pedidos", "1;ana", 0, out errors, ref ownerData));
 
             RestartHost(true);
             int records;
