@@ -299,8 +299,9 @@ namespace KNmCaautBD
             g_valueA = valueA;
             g_valueB = valueB;
             
-            // Each call replaces the channel; the previous channel is neither closed nor aborted
-            // here.
+            // Each call replaces the channel; the previous one is aborted, as it may be faulted.
+            if (com != null)
+                ((IClientChannel)com).Abort();
             com = new KactusDiscovery.ServiceWrapper<IKNmCaautWCF>(valueA, valueB).Channel;
         }
 
