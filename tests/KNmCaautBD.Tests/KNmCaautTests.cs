@@ -191,13 +191,11 @@ namespace KNmCaautBD.Tests
             Assert.Equal(new object[] { "SELECT 1" }, (object[])dataOut);
 
             RestartHost(true);
-            int errors;
-            object ownerData = null;
-            Assert.Throws<COMException>(() => appServer.AS_ApplyUpdates("pedidos", "1;ana", 0, out errors, ref ownerData));
+            int errors, records;
+            object parameters = "", owner = null;
+            Assert.Throws<COMException>(() => appServer.AS_ApplyUpdates("pedidos", "1;ana", 0, out errors, ref owner));
 
             RestartHost(true);
-            int records;
-            object parameters = "", owner = null;
             Assert.Equal("", appServer.AS_GetRecords("vacio", -1, out records, 0, "", ref parameters, ref owner));
             Assert.Equal(0, records);
         }
