@@ -25,7 +25,7 @@ namespace KNmCaautBD
         private string g_valueA;
         private string g_valueB;
 
-        string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
          public KNmCaaut()
         {
@@ -67,7 +67,7 @@ namespace KNmCaautBD
                 // The delta may have been applied on the server, so it is not sent again: the
                 // session is set up again for the next call and the caller gets the timeout.
                 InicializaServer();
-                throw new COMException(toex.GetType().FullName + Message);
+                throw new COMException(toex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -164,7 +164,7 @@ namespace KNmCaautBD
             {
                 // A timeout is not retried here, unlike AS_ApplyUpdates and AS_GetRecords; the
                 // caller gets the inactivity message instead.
-                throw new COMException(toex.GetType().FullName + Message);
+                throw new COMException(toex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -191,7 +191,7 @@ namespace KNmCaautBD
             }
             catch (System.TimeoutException toex)
             {
-                throw new COMException(toex.GetType().FullName + Message);
+                throw new COMException(toex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -218,7 +218,7 @@ namespace KNmCaautBD
             }
             catch (System.TimeoutException toex)
             {
-                throw new COMException(toex.GetType().FullName + Message);
+                throw new COMException(toex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -244,7 +244,7 @@ namespace KNmCaautBD
             }
             catch (System.TimeoutException toex)
             {
-                throw new COMException(toex.GetType().FullName + Message);
+                throw new COMException(toex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -270,7 +270,7 @@ namespace KNmCaautBD
             }
             catch (System.TimeoutException toex)
             {
-                throw new COMException(toex.GetType().FullName + Message);
+                throw new COMException(toex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -399,12 +399,12 @@ namespace KNmCaautBD
             catch (System.ServiceModel.CommunicationException cex)
             {
                 // es decir perdi la conexion  "pdeE comunicarme el servidor"
-                throw new COMException(cex.GetType().FullName + Message);
+                throw new COMException(cex.GetType().FullName + InactivityMessage);
 
             }
             catch (System.TimeoutException toex)
             {
-                throw new COMException(toex.GetType().FullName + Message);
+                throw new COMException(toex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
             {
@@ -425,11 +425,11 @@ namespace KNmCaautBD
              catch (System.ServiceModel.CommunicationException cex)
              {
                  // es decir perdi la conexion  "pdeE comunicarme el servidor"
-                 throw new COMException(cex.GetType().FullName + "  " + Message);
+                 throw new COMException(cex.GetType().FullName + "  " + InactivityMessage);
              }
              catch (System.TimeoutException toex)
              {
-                 throw new COMException(toex.GetType().FullName + "  " + Message);
+                 throw new COMException(toex.GetType().FullName + "  " + InactivityMessage);
              }
              catch (Exception ex)
              {
@@ -450,12 +450,12 @@ namespace KNmCaautBD
              catch (System.ServiceModel.CommunicationException cex)
              {
                  // es decir perdi la conexion  "pdeE comunicarme el servidor"
-                 throw new COMException(cex.GetType().FullName + "  " + Message);
+                 throw new COMException(cex.GetType().FullName + "  " + InactivityMessage);
 
              }
              catch (System.TimeoutException toex)
              {
-                 throw new COMException(toex.GetType().FullName + "  " + Message);
+                 throw new COMException(toex.GetType().FullName + "  " + InactivityMessage);
              }
              catch (Exception ex)
              {
@@ -481,11 +481,11 @@ namespace KNmCaautBD
              catch (System.ServiceModel.CommunicationException cex)
              {
                  // es decir perdi la conexion  "pdeE comunicarme el servidor"
-                 throw new COMException(cex.GetType().FullName + "  " + Message);
+                 throw new COMException(cex.GetType().FullName + "  " + InactivityMessage);
              }
              catch (System.TimeoutException toex)
              {
-                 throw new COMException(toex.GetType().FullName + "  " + Message);
+                 throw new COMException(toex.GetType().FullName + "  " + InactivityMessage);
              }
              catch (Exception ex)
              {
@@ -509,12 +509,12 @@ namespace KNmCaautBD
              }
              catch (System.ServiceModel.CommunicationException cex)
              {
-                 throw new COMException(cex.GetType().FullName + "  " + Message);
+                 throw new COMException(cex.GetType().FullName + "  " + InactivityMessage);
 
              }
              catch (System.TimeoutException toex)
              {
-                 throw new COMException(toex.GetType().FullName + "  " + Message);
+                 throw new COMException(toex.GetType().FullName + "  " + InactivityMessage);
              }
              catch (Exception ex)
              {
@@ -539,12 +539,12 @@ namespace KNmCaautBD
              }
              catch (System.ServiceModel.CommunicationException cex)
              {
-                 throw new COMException(cex.GetType().FullName + "  " + Message);
+                 throw new COMException(cex.GetType().FullName + "  " + InactivityMessage);
 
              }
              catch (System.TimeoutException toex)
              {
-                 throw new COMException(toex.GetType().FullName + "  " + Message);
+                 throw new COMException(toex.GetType().FullName + "  " + InactivityMessage);
              }
              catch (Exception ex)
              {
@@ -584,7 +584,7 @@ namespace KNmCaautBD
                 // The statement may have run on the server, so it is not sent again: the session
                 // is set up again for the next call and the caller gets the timeout.
                 InicializaServer();
-                 throw new COMException(toex.GetType().FullName + "  " + Message);
+                 throw new COMException(toex.GetType().FullName + "  " + InactivityMessage);
             }
              catch (Exception ex)
              {
