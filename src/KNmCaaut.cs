@@ -350,13 +350,13 @@ namespace KNmCaautBD
             catch (System.ServiceModel.CommunicationException cex)
             {
                 // llegó aquí por que no disponía el servidor
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = cex.Message;
                 return 1;
             }
             catch (System.TimeoutException toex)
             {
-                p_data_out = (object)0;
+                p_data_out = 0;
                 p_txtError = toex.Message;
                 return 1;
             }
@@ -499,9 +499,7 @@ namespace KNmCaautBD
              try
              {
                  object[] l_dataIN = (object[])pDataIN;
-                 int l_int = com.GenerarRMT(l_dataIN);
-                 
-                 return l_int;
+                 return com.GenerarRMT(l_dataIN);
              }
              catch (System.ServiceModel.FaultException ex)
              {
