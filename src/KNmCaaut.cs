@@ -162,8 +162,8 @@ namespace KNmCaautBD
             }
             catch (System.TimeoutException toex)
             {
-                // A timeout is not retried here, unlike AS_ApplyUpdates and AS_GetRecords; the
-                // caller gets the inactivity message instead.
+                // A timeout is not retried here, unlike AS_GetRecords; the caller gets the
+                // inactivity message instead.
                 throw new COMException(toex.GetType().FullName + InactivityMessage);
             }
             catch (Exception ex)
